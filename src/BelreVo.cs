@@ -226,11 +226,11 @@ namespace Brimeto.BelreVo
 
         unsafe public System.Drawing.Icon GetIcon()
         {
-            uint icoHandle = (uint)*(int*)m_NativeTrdm;
+            IntPtr icoHandle = *(IntPtr*)m_NativeTrdm;
 
-            if (0 != icoHandle)
+            if (IntPtr.Zero != icoHandle)
             {
-                return System.Drawing.Icon.FromHandle((IntPtr)icoHandle);
+                return System.Drawing.Icon.FromHandle(icoHandle);
             }
             else
             {

@@ -45,55 +45,55 @@ internal partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe CStringA* agd(CStringA* p0, CStringA* p1);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe void LeaveCriticalSection(_RTL_CRITICAL_SECTION* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int WideCharToMultiByte(uint p0, uint p1, char* p2, [MarshalAs(UnmanagedType.I4)] int p3, sbyte* p4, [MarshalAs(UnmanagedType.I4)] int p5, sbyte* p6, int* p7);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int lstrlenW(char* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.ThisCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.ThisCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe CStringA* agd(CStringA* p0, sbyte* p1);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe void EnterCriticalSection(_RTL_CRITICAL_SECTION* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe void* CreateEventA(_SECURITY_ATTRIBUTES* p0, [MarshalAs(UnmanagedType.I4)] int p1, [MarshalAs(UnmanagedType.I4)] int p2, sbyte* p3);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int SetEvent(void* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern uint GetLastError();
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.ThisCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.ThisCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe CStringA* age(CStringA* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe void* LocalFree(void* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe void DeleteCriticalSection(_RTL_CRITICAL_SECTION* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe void SysFreeString(char* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void AfxThrowOleException(int p0);
 
@@ -101,355 +101,355 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern void _com_issue_error(int p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe void delete(void* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe void agf(void* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void AfxThrowMemoryException();
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int InterlockedIncrement(int* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int OleRun(IUnknown* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int CLSIDFromString(char* p0, _GUID* p1);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe HWND__* GetDesktopWindow();
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe char* lstrcpyW(char* p0, char* p1);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int DeleteFileW(char* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int CopyFileW(char* p0, char* p1, [MarshalAs(UnmanagedType.I4)] int p2);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe void _wmakepath(char* p0, char* p1, char* p2, char* p3, char* p4);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int _wcsicmp(char* p0, char* p1);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe void _wsplitpath(char* p0, char* p1, char* p2, char* p3, char* p4);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int FileTimeToSystemTime(_FILETIME* p0, _SYSTEMTIME* p1);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.ThisCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.ThisCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe CStringA* age(CStringA* p0, CStringA* p1);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe void* @new(uint p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe void* LoadImageA(HINSTANCE__* p0, sbyte* p1, uint p2, [MarshalAs(UnmanagedType.I4)] int p3, [MarshalAs(UnmanagedType.I4)] int p4, uint p5);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int DestroyIcon(HICON__* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.ThisCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.ThisCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe sbyte* agg(CFile* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void CoUninitialize();
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int CoInitialize(void* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int SHFileOperationA(_SHFILEOPSTRUCTA* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int CoGetClassObject(_GUID* p0, uint p1, void* p2, _GUID* p3, void** p4);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int CLSIDFromProgID(char* p0, _GUID* p1);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int ReleaseCapture();
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe HICON__* LoadCursorA(HINSTANCE__* p0, sbyte* p1);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe HICON__* SetCursor(HICON__* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe HWND__* GetFocus();
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe HWND__* SetCapture(HWND__* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int CoCreateInstance(_GUID* p0, IUnknown* p1, uint p2, _GUID* p3, void** p4);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe uint GetModuleFileNameA(HINSTANCE__* p0, sbyte* p1, uint p2);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe void* agh(uint p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe void* _recalloc(void* p0, uint p1, uint p2);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe HINSTANCE__* LoadLibraryExA(sbyte* p0, void* p1, uint p2);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe HRSRC__* FindResourceA(HINSTANCE__* p0, sbyte* p1, sbyte* p2);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe void* LoadResource(HINSTANCE__* p0, HRSRC__* p1);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe uint SizeofResource(HINSTANCE__* p0, HRSRC__* p1);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe void* CoTaskMemAlloc(uint p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe byte* _mbsstr(byte* p0, byte* p1);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe void* CoTaskMemRealloc(void* p0, uint p1);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int memcpy_s(void* p0, uint p1, void* p2, uint p3);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int RegDeleteValueA(HKEY__* p0, sbyte* p1);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int RegCreateKeyExA(HKEY__* p0, sbyte* p1, uint p2, sbyte* p3, uint p4, uint p5, _SECURITY_ATTRIBUTES* p6, HKEY__** p7, uint* p8);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int IsDBCSLeadByte(byte p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int _resetstkoflw();
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int VarUI4FromStr(char* p0, uint p1, uint p2, uint* p3);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe void free(void* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe void* malloc(uint p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.ThisCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.ThisCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe void agi(CException* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int RegSetValueExA(HKEY__* p0, sbyte* p1, uint p2, uint p3, byte* p4, uint p5);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void AfxThrowInvalidArgException();
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int _mbsnbcpy_s(byte* p0, uint p1, byte* p2, uint p3);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int lstrcmpiA(sbyte* p0, sbyte* p1);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int RegOpenKeyExA(HKEY__* p0, sbyte* p1, uint p2, uint p3, HKEY__** p4);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int RegEnumKeyExA(HKEY__* p0, uint p1, sbyte* p2, uint* p3, uint* p4, sbyte* p5, uint* p6, _FILETIME* p7);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int RegQueryInfoKeyW(HKEY__* p0, char* p1, uint* p2, uint* p3, uint* p4, uint* p5, uint* p6, uint* p7, uint* p8, uint* p9, uint* p10, _FILETIME* p11);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int RegCloseKey(HKEY__* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe HINSTANCE__* GetModuleHandleA(sbyte* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int RegDeleteKeyA(HKEY__* p0, sbyte* p1);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int FreeLibrary(HINSTANCE__* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe void RaiseException(uint p0, uint p1, uint p2, uint* p3);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe void __CxxUnregisterExceptionObject(void* p0, int p1);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int __CxxQueryExceptionSize();
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int __CxxDetectRethrow(void* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int __CxxRegisterExceptionObject(void* p0, void* p1);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe sbyte* CharNextA(sbyte* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int MultiByteToWideChar(uint p0, uint p1, sbyte* p2, [MarshalAs(UnmanagedType.I4)] int p3, char* p4, [MarshalAs(UnmanagedType.I4)] int p5);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern uint GetCurrentProcessId();
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int SystemTimeToFileTime(_SYSTEMTIME* p0, _FILETIME* p1);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe void GetSystemTime(_SYSTEMTIME* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe sbyte* lstrcatA(sbyte* p0, sbyte* p1);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe uint GetEnvironmentVariableA(sbyte* p0, sbyte* p1, uint p2);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int lstrlenA(sbyte* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe uint MsgWaitForMultipleObjectsEx(uint p0, void** p1, uint p2, uint p3, uint p4);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int PeekMessageA(tagMSG* p0, HWND__* p1, uint p2, uint p3, uint p4);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int IsWindowUnicode(HWND__* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int GetMessageW(tagMSG* p0, HWND__* p1, uint p2, uint p3);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int GetMessageA(tagMSG* p0, HWND__* p1, uint p2, uint p3);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int TranslateMessage(tagMSG* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int DispatchMessageW(tagMSG* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int DispatchMessageA(tagMSG* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe uint WaitForSingleObject(void* p0, uint p1);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe void CoTaskMemFree(void* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int CloseHandle(void* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.ThisCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.ThisCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe void agj(CStringA* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int InterlockedDecrement(int* p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int InitializeCriticalSectionAndSpinCount(_RTL_CRITICAL_SECTION* p0, uint p1);
 
@@ -457,7 +457,7 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* _getFiberPtrId();
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void _amsg_exit(int p0);
 
@@ -465,19 +465,19 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern void __security_init_cookie();
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void Sleep(uint p0);
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void _cexit();
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void terminate();
 
-    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, EntryPoint=null, SetLastError=true), SuppressUnmanagedCodeSecurity]
+    [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
 
