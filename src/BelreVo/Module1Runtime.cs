@@ -139,50 +139,22 @@ internal partial class Module1
 
     internal static unsafe uint ReleaseAsyncConnectCompleteObject(CAsyncConnectCompleteObject* self)
     {
-        *(int*)((nint)self + 4) = *(int*)((nint)self + 4) - 1;
-        uint num = (uint)(*(int*)((nint)self + 4));
-        if (num == 0)
-        {
-            delete(self);
-        }
-
-        return num;
+        return ReleaseAsyncCompleteObject((CAsyncCompleteObject*)self);
     }
 
     internal static unsafe uint ReleaseAsyncDownloadCompleteObject(CAsyncDownloadCompleteObject* self)
     {
-        *(int*)((nint)self + 4) = *(int*)((nint)self + 4) - 1;
-        uint num = (uint)(*(int*)((nint)self + 4));
-        if (num == 0)
-        {
-            delete(self);
-        }
-
-        return num;
+        return ReleaseAsyncCompleteObject((CAsyncCompleteObject*)self);
     }
 
     internal static unsafe uint ReleaseAsyncConvertCompleteObject(CAsyncConvertCompleteObject* self)
     {
-        *(int*)((nint)self + 4) = *(int*)((nint)self + 4) - 1;
-        uint num = (uint)(*(int*)((nint)self + 4));
-        if (num == 0)
-        {
-            delete(self);
-        }
-
-        return num;
+        return ReleaseAsyncCompleteObject((CAsyncCompleteObject*)self);
     }
 
     internal static unsafe uint ReleaseAsyncListDirCompleteObject(CAsyncListDirCompleteObject* self)
     {
-        *(int*)((nint)self + 4) = *(int*)((nint)self + 4) - 1;
-        uint num = (uint)(*(int*)((nint)self + 4));
-        if (num == 0)
-        {
-            delete(self);
-        }
-
-        return num;
+        return ReleaseAsyncCompleteObject((CAsyncCompleteObject*)self);
     }
 
     [SecuritySafeCritical]

@@ -31,6 +31,11 @@ namespace Brimeto.BelreVo.Tests
             Registry.CurrentUser.DeleteSubKeyTree(@"Software\Brimeto", false);
         }
 
+        public DeviceXMLSerializerTests()
+        {
+            DeleteKeys();
+        }
+
         public void Dispose()
         {
             DeleteKeys();
