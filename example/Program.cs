@@ -43,6 +43,8 @@ namespace Brimeto.BelreVo.Example
                 foreach (TrdmDeviceInfo device in trdm.QueryDevices())
                     Console.WriteLine("{0}\ttype {1}\tport {2}\tclass {3}", device.DeviceName, device.Type, device.PortName, device.DeviceClass);
 
+                Console.WriteLine("connected: type {0}, id {1}", trdm.Type, trdm.DeviceId);
+
                 System.Drawing.Icon icon = trdm.GetIcon();
                 Console.WriteLine((icon != null) ? string.Format("icon: {0}x{1}", icon.Width, icon.Height) : "icon: none");
             }

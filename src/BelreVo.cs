@@ -202,6 +202,11 @@ namespace Brimeto.BelreVo
                 m_hParentWindow = hParentWindow;
 
                 m_NativeTrdm = nativeTrdm.New();
+
+                string deviceName = null;
+                if (m_NativeTrdm->GetConnectedDevice(ref deviceName, ref m_Id))
+                    m_Type = GetDeviceType(deviceName);
+
                 m_Initialized = true;
             }
         }

@@ -64,6 +64,19 @@ namespace Brimeto.BelreVo
             return devices.Length;
         }
 
+        // Gives the connected device's name and the manager's id for it; false when no device is connected.
+        public bool GetConnectedDevice(ref string deviceName, ref int deviceId)
+        {
+            RemoteDevice device = (RemoteDevice)m_Device.Target;
+
+            if (device == null)
+                return false;
+
+            deviceName = device.Name;
+            deviceId = device.DeviceId;
+            return true;
+        }
+
         public bool DeleteFile(string remoteDrive, string directory, string fileName, ref string message)
         {
             try

@@ -10,9 +10,10 @@ namespace RemoteDeviceManagerLib
 {
     public class RemoteDevice
     {
-        public RemoteDevice(string port)
+        public RemoteDevice(string port, int deviceId)
         {
             Port = port;
+            DeviceId = deviceId;
             Name = Path.GetFileName(port);
             DeviceClass = Path.GetFileName(Path.GetDirectoryName(port));
             IconFileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Device.ico");
@@ -24,6 +25,7 @@ namespace RemoteDeviceManagerLib
         public string Port;
         public string IconFileName;
         public int IconIndex;
+        public int DeviceId;
 
         public DirectoryContents ListDirectory(string drive)
         {

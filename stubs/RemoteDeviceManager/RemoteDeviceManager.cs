@@ -18,7 +18,8 @@ namespace RemoteDeviceManagerLib
                 m_Root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Devices");
         }
 
-        // The devices that the manager reaches, in ordinal order of class, then name.
+        // The devices that the manager reaches, in ordinal order of class, then name; a device's id is
+        // its number in that list, from 1.
         public RemoteDevice[] GetDevices()
         {
             List<RemoteDevice> devices = new List<RemoteDevice>();
@@ -34,7 +35,7 @@ namespace RemoteDeviceManagerLib
                     Array.Sort(ports, StringComparer.Ordinal);
 
                     for (int j = 0; j < ports.Length; j++)
-                        devices.Add(new RemoteDevice(ports[j]));
+                        devices.Add(new RemoteDevice(ports[j], devices.Count + 1));
                 }
             }
 

@@ -5,7 +5,8 @@ using Xunit;
 namespace Brimeto.BelreVo.Tests
 {
     // Each test lays out its devices in a temporary root: Survey Controller/TSCeController (the
-    // connected device, with drive Data) and Unknown/Box.
+    // connected device, with drive Data) and Unknown/Box, and installs the device registry entries
+    // first, as a calling program does.
     public class TrdmTests : IDisposable
     {
         public TrdmTests()
@@ -19,6 +20,7 @@ namespace Brimeto.BelreVo.Tests
             File.WriteAllText(Path.Combine(m_Data, "Site.job"), "site job");
             File.WriteAllText(Path.Combine(m_Data, "Road.dc"), "road dc");
 
+            DeviceXMLSerializerTests.ReadRegXml();
             m_Trdm = Start(Path.Combine(m_Root, "Devices"));
         }
 
@@ -27,6 +29,7 @@ namespace Brimeto.BelreVo.Tests
             m_Trdm.Quit();
             Environment.SetEnvironmentVariable("BRIMETO_RDM_DEVICES", null);
             Directory.Delete(m_Root, true);
+            DeviceXMLSerializerTests.DeleteKeys();
         }
 
         private static Trdm Start(string devices)
@@ -58,23 +61,22 @@ namespace Brimeto.BelreVo.Tests
         [Fact]
         public void QueryDevicesTellsEachDeviceAndItsTypeFromTheRegistry()
         {
-            DeviceXMLSerializerTests.ReadRegXml();
-            try
-            {
-                TrdmDeviceInfo[] devices = m_Trdm.QueryDevices();
+            TrdmDeviceInfo[] devices = m_Trdm.QueryDevices();
 
-                Assert.Equal(2, devices.Length);
-                Assert.Equal("TSCeController", devices[0].DeviceName);
-                Assert.Equal("Survey Controller", devices[0].DeviceClass);
-                Assert.Equal(Path.Combine(m_Root, "Devices", "Survey Controller", "TSCeController"), devices[0].PortName);
-                Assert.Equal(TrdmDeviceType.TSCe, devices[0].Type);
-                Assert.Equal("Box", devices[1].DeviceName);
-                Assert.Equal(TrdmDeviceType.Unknown, devices[1].Type);
-            }
-            finally
-            {
-                DeviceXMLSerializerTests.DeleteKeys();
-            }
+            Assert.Equal(2, devices.Length);
+            Assert.Equal("TSCeController", devices[0].DeviceName);
+            Assert.Equal("Survey Controller", devices[0].DeviceClass);
+            Assert.Equal(Path.Combine(m_Root, "Devices", "Survey Controller", "TSCeController"), devices[0].PortName);
+            Assert.Equal(TrdmDeviceType.TSCe, devices[0].Type);
+            Assert.Equal("Box", devices[1].DeviceName);
+            Assert.Equal(TrdmDeviceType.Unknown, devices[1].Type);
+        }
+
+        [Fact]
+        public void InitializeTellsTheConnectedDevicesTypeAndId()
+        {
+            Assert.Equal(TrdmDeviceType.TSCe, m_Trdm.Type);
+            Assert.Equal(1, m_Trdm.DeviceId);
         }
 
         [Fact]
@@ -173,6 +175,8 @@ namespace Brimeto.BelreVo.Tests
             string message = null;
 
             Assert.Empty(trdm.QueryDevices());
+            Assert.Equal(TrdmDeviceType.Unknown, trdm.Type);
+            Assert.Equal(0, trdm.DeviceId);
             Assert.Null(trdm.GetIcon());
             Assert.False(trdm.ListDirectory(false, ref files));
             Assert.False(trdm.DeleteFile("", "", "Site.job", ref message));
