@@ -115,6 +115,8 @@ namespace Brimeto.BelreVo
                     MyKey.SetValue(oValue.Name, oValue.Value, Type);
                 }
            }
+
+            MyKey.Close();
         }
     }
 
@@ -349,6 +351,9 @@ namespace Brimeto.BelreVo
             // and it will have to remain that way unless we break backwards compatibility.
             string key;
             RegistryKey RDMKey = Registry.CurrentUser.OpenSubKey(@"Software\Brimeto\Remote Device Manager");
+
+            if (RDMKey == null)
+                return TrdmDeviceType.Unknown;
 
             IEnumerator enumerator = RDMKey.GetSubKeyNames().GetEnumerator();
             while (enumerator.MoveNext())

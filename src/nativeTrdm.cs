@@ -21,11 +21,10 @@ namespace Brimeto.BelreVo
 
         public static nativeTrdm* New()
         {
-            nativeTrdm* pTrdm = (nativeTrdm*)Marshal.AllocHGlobal(sizeof(nativeTrdm));
-
             RemoteDeviceManager manager = new RemoteDeviceManager();
             RemoteDevice device = manager.Connect();
             Icon icon = (device != null) ? new Icon(device.IconFileName) : null;
+            nativeTrdm* pTrdm = (nativeTrdm*)Marshal.AllocHGlobal(sizeof(nativeTrdm));
 
             pTrdm->m_hIcon = (icon != null) ? icon.Handle : IntPtr.Zero;
             pTrdm->m_Manager = GCHandle.Alloc(manager);

@@ -490,7 +490,7 @@ internal partial class Module1
         result = 0;
         eventHandle = CreateEventA(null, 0, 0, null);
         *(int*)((nint)self + 32) = (int)eventHandle;
-        if (!((nint)eventHandle != -1))
+        if (eventHandle == null)
         {
             error = GetLastError();
             uint hr;
@@ -2081,7 +2081,7 @@ internal partial class Module1
                         }
                         catch (OutOfMemoryException)
                         {
-                            System.IntPtr newBlock = Marshal.ReAllocHGlobal(new System.IntPtr((void*)begin), new System.IntPtr(*(int*)__pexit_list_size * 4 + 8));
+                            System.IntPtr newBlock = Marshal.ReAllocHGlobal(new System.IntPtr((void*)begin), new System.IntPtr(*(int*)__pexit_list_size * 4 + 16));
                             end = (delegate*<void>*)((nint)newBlock.ToPointer() - (nint)begin + (nint)end);
                             begin = (delegate*<void>*)newBlock.ToPointer();
                             *(int*)__pexit_list_size = *(int*)__pexit_list_size + 4;

@@ -77,6 +77,13 @@ namespace Brimeto.BelreVo.Tests
         {
             Assert.Equal(TrdmDeviceType.TSCe, m_Trdm.Type);
             Assert.Equal(1, m_Trdm.DeviceId);
+
+            // Without the manager's registry key, the devices are of no known type.
+            DeviceXMLSerializerTests.DeleteKeys();
+            Trdm trdm = Start(Path.Combine(m_Root, "Devices"));
+            Assert.Equal(TrdmDeviceType.Unknown, trdm.Type);
+            Assert.Equal(TrdmDeviceType.Unknown, trdm.QueryDevices()[0].Type);
+            trdm.Quit();
         }
 
         [Fact]
