@@ -43,7 +43,7 @@ internal partial class Module1
 
     [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.ThisCall, EntryPoint="??4CStringT@@@ATL@@QAEXABV01@@Z", SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
-    internal static extern unsafe CStringA* agd(CStringA* p0, CStringA* p1);
+    internal static extern unsafe CStringA* StringAssign(CStringA* p0, CStringA* p1);
 
     [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -59,7 +59,7 @@ internal partial class Module1
 
     [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.ThisCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
-    internal static extern unsafe CStringA* agd(CStringA* p0, sbyte* p1);
+    internal static extern unsafe CStringA* StringAssign(CStringA* p0, sbyte* p1);
 
     [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -79,7 +79,7 @@ internal partial class Module1
 
     [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.ThisCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
-    internal static extern unsafe CStringA* age(CStringA* p0);
+    internal static extern unsafe CStringA* StringInit(CStringA* p0);
 
     [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -107,7 +107,7 @@ internal partial class Module1
 
     [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
-    internal static extern unsafe void agf(void* p0);
+    internal static extern unsafe void DeleteArray(void* p0);
 
     [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -159,7 +159,7 @@ internal partial class Module1
 
     [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.ThisCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
-    internal static extern unsafe CStringA* age(CStringA* p0, CStringA* p1);
+    internal static extern unsafe CStringA* StringInit(CStringA* p0, CStringA* p1);
 
     [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -227,7 +227,7 @@ internal partial class Module1
 
     [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
-    internal static extern unsafe void* agh(uint p0);
+    internal static extern unsafe void* NewArray(uint p0);
 
     [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -295,7 +295,7 @@ internal partial class Module1
 
     [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.ThisCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
-    internal static extern unsafe void agi(CException* p0);
+    internal static extern unsafe void ExceptionDelete(CException* p0);
 
     [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -443,7 +443,7 @@ internal partial class Module1
 
     [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.ThisCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
-    internal static extern unsafe void agj(CStringA* p0);
+    internal static extern unsafe void StringDestroy(CStringA* p0);
 
     [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.StdCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -534,8 +534,8 @@ internal partial class Module1
         {
             *(int*)ppDevice = *(int*)((nint)self + 48);
             *(int*)((nint)self + 48) = 0;
-            agd(strIconFileName, (CStringA*)((nint)self + 56));
-            agd(strDeviceType, (CStringA*)((nint)self + 60));
+            StringAssign(strIconFileName, (CStringA*)((nint)self + 56));
+            StringAssign(strDeviceType, (CStringA*)((nint)self + 60));
             *lDeviceId = *(int*)((nint)self + 68);
             *lIIconIndex = *(int*)((nint)self + 64);
         }
@@ -845,7 +845,7 @@ internal partial class Module1
 
     internal static unsafe void StringListFree(WideStringList* self)
     {
-        agf((void*)(*(int*)self));
+        DeleteArray((void*)(*(int*)self));
     }
 
     internal static unsafe char* StringListDetach(WideStringList* self)
@@ -1077,13 +1077,13 @@ internal partial class Module1
 
     internal static unsafe void UnknownPtrRelease(CComPtrUnknown* self)
     {
-        agf((void*)(*(int*)self));
+        DeleteArray((void*)(*(int*)self));
         *(int*)self = 0;
     }
 
     internal static unsafe void SelectFilesPtrRelease(CComPtrSelectFiles* self)
     {
-        agf((void*)(*(int*)self));
+        DeleteArray((void*)(*(int*)self));
         *(int*)self = 0;
     }
 

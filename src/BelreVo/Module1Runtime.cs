@@ -23,7 +23,7 @@ internal partial class Module1
 
     [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.ThisCall, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
-    internal static extern unsafe CStringA* agd(CStringA* p0, char* p1);
+    internal static extern unsafe CStringA* StringAssign(CStringA* p0, char* p1);
 
     [DllImport("BelreVo.iobj", CallingConvention=CallingConvention.Cdecl, SetLastError=true), SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -99,7 +99,7 @@ internal partial class Module1
         CASyncStatus* section = (CASyncStatus*)((nint)self + 4);
         EnterCriticalSection((_RTL_CRITICAL_SECTION*)section);
         *(int*)((nint)self + 36) = hrError;
-        agd((CStringA*)((nint)self + 40), pwszErrorMessage);
+        StringAssign((CStringA*)((nint)self + 40), pwszErrorMessage);
         SetEvent((void*)(*(int*)((nint)self + 32)));
         LeaveCriticalSection((_RTL_CRITICAL_SECTION*)section);
         return *(int*)((nint)self + 36);
@@ -107,7 +107,7 @@ internal partial class Module1
 
     internal static unsafe int AsyncStatusGetStatus(CASyncStatus* self, CStringA* strErrorMessage)
     {
-        agd(strErrorMessage, (CStringA*)((nint)self + 40));
+        StringAssign(strErrorMessage, (CStringA*)((nint)self + 40));
         return *(int*)((nint)self + 36);
     }
 
@@ -116,8 +116,8 @@ internal partial class Module1
         EnterCriticalSection((_RTL_CRITICAL_SECTION*)((nint)self + 4));
         *(int*)((nint)self + 36) = 0;
         *(int*)((nint)self + 48) = (int)pConnectedDevice;
-        agd((CStringA*)((nint)self + 56), pwszIconFileName);
-        agd((CStringA*)((nint)self + 60), pwszDeviceType);
+        StringAssign((CStringA*)((nint)self + 56), pwszIconFileName);
+        StringAssign((CStringA*)((nint)self + 60), pwszDeviceType);
         *(int*)((nint)self + 64) = lIconIndex;
         *(int*)((nint)self + 68) = lDeviceId;
         SetEvent((void*)(*(int*)((nint)self + 32)));
