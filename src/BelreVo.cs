@@ -48,8 +48,8 @@ namespace Brimeto.BelreVo
             StreamReader oStreamReader = null;
 
             string currentPath = Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
-            CultureInfo licalCulture = Thread.CurrentThread.CurrentCulture;
-            string strFileName = string.Format("{0}\\Support\\{1}\\{2}", currentPath, licalCulture.Name, DeviceXMLSerializer.RegFileName);
+            CultureInfo localCulture = Thread.CurrentThread.CurrentCulture;
+            string strFileName = string.Format("{0}\\Support\\{1}\\{2}", currentPath, localCulture.Name, DeviceXMLSerializer.RegFileName);
             // If no specific language support file has been defined, use the default
             if (!File.Exists(strFileName))
             {
@@ -373,9 +373,9 @@ namespace Brimeto.BelreVo
                 {
                     RegistryKey deviceKey = VendorKey.OpenSubKey(@"Devices");
 
-                    RegistryKey _3300Key = deviceKey.OpenSubKey(@"FieldSurveyor");
+                    RegistryKey FieldSurveyorKey = deviceKey.OpenSubKey(@"FieldSurveyor");
 
-                    if ((_3300Key != null) && (FindDevice(_3300Key, DeviceName)))
+                    if ((FieldSurveyorKey != null) && (FindDevice(FieldSurveyorKey, DeviceName)))
                         return TrdmDeviceType.FieldSurveyor;
                 }
                 if (key.CompareTo(@"ascii device") == 0)
@@ -432,9 +432,9 @@ namespace Brimeto.BelreVo
                     if (FindDevice(deviceKey, @"SurveyController", DeviceName))
                         return TrdmDeviceType.SurvayController;
 
-                    RegistryKey _3600Key = deviceKey.OpenSubKey(@"TSCeController");
+                    RegistryKey TSCeKey = deviceKey.OpenSubKey(@"TSCeController");
 
-                    if ((_3600Key != null) && (FindDevice(_3600Key, DeviceName)))
+                    if ((TSCeKey != null) && (FindDevice(TSCeKey, DeviceName)))
                         return TrdmDeviceType.TSCe;
                 }
                 if (key.CompareTo(@"brimeto digital fieldbook") == 0)
@@ -444,9 +444,9 @@ namespace Brimeto.BelreVo
                     if (FindDevice(deviceKey, @"BrimetoDigitalFieldbook", DeviceName))
                         return TrdmDeviceType.BrimetoDigitalFieldbook;
 
-                    RegistryKey _3600Key = deviceKey.OpenSubKey(@"BrimetoDigitalFieldbookPCCard");
+                    RegistryKey PCCardKey = deviceKey.OpenSubKey(@"BrimetoDigitalFieldbookPCCard");
 
-                    if ((_3600Key != null) && (FindDevice(_3600Key, DeviceName)))
+                    if ((PCCardKey != null) && (FindDevice(PCCardKey, DeviceName)))
                         return TrdmDeviceType.BrimetoDigitalFieldbookPCCard;
                 }
                 if (key.CompareTo(@"tds3600/5600") == 0)
@@ -456,9 +456,9 @@ namespace Brimeto.BelreVo
                     if (FindDevice(deviceKey, @"TDS3600", DeviceName))
                         return TrdmDeviceType.TDS3600;
 
-                    RegistryKey _3600Key = deviceKey.OpenSubKey(@"TDS5600");
+                    RegistryKey TDS5600Key = deviceKey.OpenSubKey(@"TDS5600");
 
-                    if ((_3600Key != null) && (FindDevice(_3600Key, DeviceName)))
+                    if ((TDS5600Key != null) && (FindDevice(TDS5600Key, DeviceName)))
                         return TrdmDeviceType.TDS5600;
                 }
                 if (key.CompareTo(@"tdsranger") == 0)

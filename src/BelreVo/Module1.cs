@@ -527,7 +527,7 @@ internal partial class Module1
         return *(int*)((nint)self + 36);
     }
 
-    internal static unsafe int ConnectStatusGetResult(CConnectStatus* self, IConnectedRemoteDevice** ppDevice, CStringA* strIconFileName, CStringA* strDeviceType, int* lDeviceId, int* lIIconIndex, CStringA* strErrorMessage)
+    internal static unsafe int ConnectStatusGetResult(CConnectStatus* self, IConnectedRemoteDevice** ppDevice, CStringA* strIconFileName, CStringA* strDeviceType, int* lDeviceId, int* lIconIndex, CStringA* strErrorMessage)
     {
         EnterCriticalSection((_RTL_CRITICAL_SECTION*)((nint)self + 4));
         if (*(int*)((nint)self + 36) >= 0)
@@ -537,7 +537,7 @@ internal partial class Module1
             StringAssign(strIconFileName, (CStringA*)((nint)self + 56));
             StringAssign(strDeviceType, (CStringA*)((nint)self + 60));
             *lDeviceId = *(int*)((nint)self + 68);
-            *lIIconIndex = *(int*)((nint)self + 64);
+            *lIconIndex = *(int*)((nint)self + 64);
         }
         else
         {
