@@ -1203,7 +1203,7 @@ internal partial class Module1
     {
         uint num = default(uint);
         ulong count = nElements;
-        if (count <= 4294967295u)
+        if (count <= uint.MaxValue)
         {
             num = (uint)count;
         }
@@ -1236,7 +1236,7 @@ internal partial class Module1
         *(int*)((nint)self + 4) = nInitial;
         ulong size = (uint)nInitial;
         uint cb;
-        if (size <= 4294967295u)
+        if (size <= uint.MaxValue)
         {
             cb = (uint)size;
             ptr = CoTaskMemAlloc(cb);
@@ -1269,7 +1269,7 @@ internal partial class Module1
     {
         ulong bytes = (ulong)nCount * (ulong)nSize;
         uint cbBytes;
-        if (bytes <= 4294967295u)
+        if (bytes <= uint.MaxValue)
         {
             cbBytes = (uint)bytes;
         }
@@ -1368,7 +1368,7 @@ internal partial class Module1
     {
         uint num = default(uint);
         ulong count = nElements;
-        if (count <= 4294967295u)
+        if (count <= uint.MaxValue)
         {
             num = (uint)count;
         }
@@ -1412,7 +1412,7 @@ internal partial class Module1
     internal static unsafe int MultiplyInt(int* piResult, int iLeft, int iRight)
     {
         long num = (long)iLeft * (long)iRight;
-        if ((ulong)(num + 2147483648L) <= 4294967295u)
+        if ((ulong)(num + 2147483648L) <= uint.MaxValue)
         {
             *piResult = (int)num;
             return 0;
@@ -1489,7 +1489,7 @@ internal partial class Module1
     {
         uint num = default(uint);
         ulong count = nElements;
-        if (count <= 4294967295u)
+        if (count <= uint.MaxValue)
         {
             num = (uint)count;
         }
