@@ -762,13 +762,12 @@ internal partial class Module1
         char* end = pwszString;
         if (*(ushort*)pwszString != 0)
         {
-            ushort num;
+            ushort ch;
             do
             {
-                ushort* num2;
-                num = *(ushort*)(num2 = (ushort*)((nint)end + 2));
-                end = (char*)num2;
-            } while (num != 0);
+                end = (char*)((nint)end + 2);
+                ch = *(ushort*)end;
+            } while (ch != 0);
         }
 
         if (bAfter)
@@ -859,69 +858,61 @@ internal partial class Module1
     {
         char* pwszString;
         char* ptr = *(char**)self;
-        ushort num;
-        uint num2 = 0;
+        ushort ch;
+        uint byteLength = 0;
         if (ptr != null)
         {
             pwszString = ptr;
-            num = *(ushort*)ptr;
+            ch = *(ushort*)ptr;
             do
             {
-                if (num != 0)
+                if (ch != 0)
                 {
-                    ushort* num3;
                     do
                     {
-                        ushort* num4;
-                        num3 = (ushort*)(num4 = (ushort*)((nint)pwszString + 2));
-                        num = *num4;
-                        pwszString = (char*)num3;
-                    } while (num != 0);
+                        pwszString = (char*)((nint)pwszString + 2);
+                        ch = *(ushort*)pwszString;
+                    } while (ch != 0);
                 }
 
-                ushort* num5;
-                num = *(ushort*)(num5 = (ushort*)((nint)pwszString + 2));
-                pwszString = (char*)num5;
-            } while (num != 0);
+                pwszString = (char*)((nint)pwszString + 2);
+                ch = *(ushort*)pwszString;
+            } while (ch != 0);
 
-            num2 = (uint)(int)((nint)pwszString - (nint)ptr + 2);
+            byteLength = (uint)((nint)pwszString - (nint)ptr + 2);
         }
 
-        return num2;
+        return byteLength;
     }
 
     internal static unsafe uint StringListCharCount(char* pszStringList)
     {
         char* pwszString;
-        ushort num;
-        uint num2 = 0;
+        ushort ch;
+        uint byteLength = 0;
         if (pszStringList != null)
         {
             pwszString = pszStringList;
-            num = *(ushort*)pszStringList;
+            ch = *(ushort*)pszStringList;
             do
             {
-                if (num != 0)
+                if (ch != 0)
                 {
-                    ushort* num3;
                     do
                     {
-                        ushort* num4;
-                        num3 = (ushort*)(num4 = (ushort*)((nint)pwszString + 2));
-                        num = *num4;
-                        pwszString = (char*)num3;
-                    } while (num != 0);
+                        pwszString = (char*)((nint)pwszString + 2);
+                        ch = *(ushort*)pwszString;
+                    } while (ch != 0);
                 }
 
-                ushort* num5;
-                num = *(ushort*)(num5 = (ushort*)((nint)pwszString + 2));
-                pwszString = (char*)num5;
-            } while (num != 0);
+                pwszString = (char*)((nint)pwszString + 2);
+                ch = *(ushort*)pwszString;
+            } while (ch != 0);
 
-            num2 = (uint)(int)((nint)pwszString - (nint)pszStringList + 2);
+            byteLength = (uint)((nint)pwszString - (nint)pszStringList + 2);
         }
 
-        return num2 >> 1;
+        return byteLength >> 1;
     }
 
     internal static unsafe void ConvertToDevFileInfoFree(CConvertToDevFileInfo* self)
@@ -1071,8 +1062,8 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.I1)]
     internal static unsafe bool ocscpy_s(char* dest, uint maxSize, char* src)
     {
-        int num = lstrlenW(src);
-        return unchecked((byte)((memcpy_s(dest, maxSize << 1, src, (uint)(num * 2 + 2)) == 0) ? 1 : 0)) != 0;
+        int length = lstrlenW(src);
+        return memcpy_s(dest, maxSize << 1, src, (uint)(length * 2 + 2)) == 0;
     }
 
     internal static unsafe void UnknownPtrRelease(CComPtrUnknown* self)
@@ -1636,29 +1627,17 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.I1)]
     internal static bool IsSafeForManagedCode()
     {
-        int num = ((__native_dllmain_reason == uint.MaxValue) ? 0 : 1);
-        if ((byte)num == 0)
+        if (__native_dllmain_reason == uint.MaxValue)
         {
             return true;
         }
 
-        int num2 = ((__native_vcclrit_reason == uint.MaxValue) ? 0 : 1);
-        if ((byte)num2 != 0)
+        if (__native_vcclrit_reason != uint.MaxValue)
         {
             return true;
         }
 
-        int num3;
-        if ((byte)((__native_dllmain_reason == 1u) ? 1 : 0) == 0 && (byte)((__native_dllmain_reason == 0) ? 1 : 0) == 0)
-        {
-            num3 = 1;
-        }
-        else
-        {
-            num3 = 0;
-        }
-
-        return (byte)num3 != 0;
+        return __native_dllmain_reason != 1u && __native_dllmain_reason != 0;
     }
 
     internal static void ThrowNestedModuleLoadException(Exception innerException, Exception nestedException)
@@ -1699,17 +1678,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.I1)]
     internal static bool NeedsInitialization()
     {
-        int num;
-        if ((HasPerAppDomainWork() && !perAppDomainInitialized) || (HasPerProcessWork() && !perProcessInitialized && __native_startup_state == __enative_startup_state.__uninitialized))
-        {
-            num = 1;
-        }
-        else
-        {
-            num = 0;
-        }
-
-        return (byte)num != 0;
+        return (HasPerAppDomainWork() && !perAppDomainInitialized) || (HasPerProcessWork() && !perProcessInitialized && __native_startup_state == __enative_startup_state.__uninitialized);
     }
 
     [return: MarshalAs(UnmanagedType.I1)]
@@ -1797,9 +1766,9 @@ internal partial class Module1
     {
         if (initialized != 0 && Interlocked.Exchange(ref uninitialized, 1) == 0)
         {
-            bool flag = Interlocked.Decrement(ref appDomainCount) == 0;
+            bool lastDomain = Interlocked.Decrement(ref appDomainCount) == 0;
             CallAppExitCallback();
-            if (flag)
+            if (lastDomain)
             {
                 LastDomainCleanup();
             }
@@ -1813,9 +1782,9 @@ internal partial class Module1
     {
         try
         {
-            bool flag = ((Interlocked.Decrement(ref appDomainCount) == 0) ? 1 : 0) != 0;
+            bool lastDomain = Interlocked.Decrement(ref appDomainCount) == 0;
             CallAppExitCallback();
-            if (flag)
+            if (lastDomain)
             {
                 LastDomainCleanup();
             }
@@ -1948,17 +1917,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.I1)]
     internal static bool IsLockAvailable()
     {
-        int num;
-        if (GetLockObject() == null)
-        {
-            num = 0;
-        }
-        else
-        {
-            num = 1;
-        }
-
-        return (byte)num != 0;
+        return GetLockObject() != null;
     }
 
     [SecurityCritical]
@@ -2048,7 +2007,6 @@ internal partial class Module1
     [SecurityCritical]
     internal static unsafe int _atexit_helper(delegate*<void> func, uint* __pexit_list_size, delegate*<void>** __ponexitend_e, delegate*<void>** __ponexitbegin_e)
     {
-        bool expected = true;
         delegate*<void>* end = null;
         delegate*<void>* begin = null;
         delegate*<void> result = null;
@@ -2057,7 +2015,7 @@ internal partial class Module1
             return -1;
         }
 
-        if (TryEnterLock() == expected)
+        if (TryEnterLock())
         {
             try
             {
@@ -2116,26 +2074,24 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal static unsafe int _initatexit_m()
     {
-        bool expected = true;
-        int num = 0;
-        if (InitializeLock() == expected)
+        int result = 0;
+        if (InitializeLock())
         {
             System.IntPtr intPtr = Marshal.AllocHGlobal(128);
             __onexitbegin_m = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
             __onexitend_m = __onexitbegin_m;
             __exit_list_size = 32u;
-            num = 1;
+            result = 1;
         }
 
-        return num;
+        return result;
     }
 
     [SecurityCritical]
     [DebuggerStepThrough]
     internal static unsafe int _initatexit_app_domain()
     {
-        bool expected = true;
-        if (InitializeLock() == expected)
+        if (InitializeLock())
         {
             System.IntPtr intPtr = Marshal.AllocHGlobal(128);
             __onexitbegin_app_domain = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
