@@ -827,13 +827,13 @@ internal partial class Module1
 
     internal static unsafe ISelectFiles* SelectFilesPtrGet(ISelectFilesPtr* self)
     {
-        uint num = (uint)(*(int*)self);
-        if (num == 0)
+        uint pInterface = (uint)(*(int*)self);
+        if (pInterface == 0)
         {
             _com_issue_error(-2147467261);
         }
 
-        return (ISelectFiles*)num;
+        return (ISelectFiles*)pInterface;
     }
 
     internal static unsafe WideStringList* StringListInit(WideStringList* self)
@@ -849,9 +849,9 @@ internal partial class Module1
 
     internal static unsafe char* StringListDetach(WideStringList* self)
     {
-        int num = *(int*)self;
+        int list = *(int*)self;
         *(int*)self = 0;
-        return (char*)num;
+        return (char*)list;
     }
 
     internal static unsafe uint StringListByteLength(WideStringList* self)
@@ -992,18 +992,18 @@ internal partial class Module1
 
     internal static unsafe void SimpleMapRemoveAll(CSimpleMap* self)
     {
-        uint num2;
-        uint num = (uint)(*(int*)self);
-        if (num != 0)
+        uint values;
+        uint keys = (uint)(*(int*)self);
+        if (keys != 0)
         {
-            free((void*)num);
+            free((void*)keys);
             *(int*)self = 0;
         }
 
-        num2 = (uint)(*(int*)((nint)self + 4));
-        if (num2 != 0)
+        values = (uint)(*(int*)((nint)self + 4));
+        if (values != 0)
         {
-            free((void*)num2);
+            free((void*)values);
             *(int*)((nint)self + 4) = 0;
         }
 
@@ -1165,15 +1165,15 @@ internal partial class Module1
 
     internal static int HResultFromLastError()
     {
-        uint num = GetLastError();
+        uint error = GetLastError();
         uint result;
-        if ((int)num <= 0)
+        if ((int)error <= 0)
         {
-            result = num;
+            result = error;
         }
         else
         {
-            result = num & 65535u | 2147942400u;
+            result = error & 65535u | 2147942400u;
         }
 
         return (int)result;
@@ -1561,10 +1561,10 @@ internal partial class Module1
     internal static unsafe int RegKeyClose(CRegKey* self)
     {
         int result = 0;
-        uint num = (uint)(*(int*)self);
-        if (num != 0)
+        uint hKey = (uint)(*(int*)self);
+        if (hKey != 0)
         {
-            result = RegCloseKey((HKEY__*)num);
+            result = RegCloseKey((HKEY__*)hKey);
             *(int*)self = 0;
         }
 
@@ -1574,10 +1574,10 @@ internal partial class Module1
 
     internal static unsafe void RegKeyDestroy(CRegKey* self)
     {
-        uint num = (uint)(*(int*)self);
-        if (num != 0)
+        uint hKey = (uint)(*(int*)self);
+        if (hKey != 0)
         {
-            RegCloseKey((HKEY__*)num);
+            RegCloseKey((HKEY__*)hKey);
             *(int*)self = 0;
         }
 
